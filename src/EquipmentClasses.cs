@@ -21,8 +21,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         //held them in variables to prevent garbage collector from doing bad work outside the loop !
         private StatusSignal _statusSig;
         /// <summary>
-        /// Both signal fields are set only by private CreateStatusSignal and CreateCommandSignal,
-        /// which nothing shown calls, so the properties below can return null.
+        /// Both signal fields are set by CreateStatusSignal and CreateCommandSignal in the
+        /// constructor; a signal the controller lacks leaves its field null.
         /// </summary>
         private StatusSignal _commandSig;
 
@@ -40,6 +40,8 @@ namespace ABB.Robotics.Processes.Ixdalin
             {
                 //Create IOSystem using 
                 _ioSystem = controller.IOSystem;
+                CreateStatusSignal("diIxdalinStatus");
+                CreateCommandSignal("doIxdalinCmd");
             }
             catch (Exception )
             {
@@ -77,7 +79,7 @@ namespace ABB.Robotics.Processes.Ixdalin
         {
             get
             {
-                // Throws NullReferenceException while _commandSig is null.
+                // Throws NullReferenceException when the controller lacks the command signal.
                 return _commandSig.Value;
             }
         }

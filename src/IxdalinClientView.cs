@@ -27,13 +27,34 @@ namespace ABB.Robotics.Processes.Ixdalin
     public delegate void _emptyDelegate();
 
     /// <summary>
-    /// Values are explicit and non-contiguous; terminate is -1.
+    /// Commands of the telegrams to and from the comm process. Values are explicit and
+    /// non-contiguous; cmdQuit is -1.
     /// </summary>
-    public enum TimerRequest
+    public enum IpcWeldTimerCommand
     {
-        terminate = -1,
-        read = 2,
-        write = 3
+        cmdQuit = -1,
+        cmdReply = 1,
+        cmdRequest = 2,
+        cmdSave = 3
+    }
+
+    /// <summary>
+    /// Ids of the IPC queues of the controller's comm processes.
+    /// </summary>
+    public enum IpcSBCqueueName
+    {
+        QUEUE_SBC_Comm = 1
+    }
+
+    /// <summary>
+    /// DataType codes of the parameter table that are no drop-down list: ksr_kur rows show in PHA
+    /// mode only, r_pha rows in KSR mode only, s_mwa rows are texts.
+    /// </summary>
+    public enum globalSettings
+    {
+        ksr_kur = 20,
+        r_pha = 21,
+        s_mwa = 22
     }
 
     /// <summary>

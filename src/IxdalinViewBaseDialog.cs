@@ -5,23 +5,15 @@ using System.Drawing.Imaging;
 using System.Runtime.CompilerServices;
 
 using ABB.Robotics.Controllers;
-using ABB.Robotics.Controllers.Discovery;
-using ABB.Robotics.Controllers.UserDomain;
 using ABB.Robotics.Controllers.IOSystemDomain;
 using ABB.Robotics.Controllers.RapidDomain;
-using ABB.Robotics.Controllers.MotionDomain;
-using ABB.Robotics.Controllers.ConfigurationDomain;
 using ABB.Robotics.Controllers.EventLogDomain;
-using ABB.Robotics.Controllers.FileSystemDomain;
 
 using ABB.Robotics.Taf.Base;
 using ABB.Robotics.Tps.Taf;
 using ABB.Robotics.Tps.Windows.Forms;
 using ABB.Robotics.Tps.Resources;
 
-using TpsCtrlGroupBox;
-using TpsCtrlNumPadWrapper;
-using TpsCtrlPicButtonEx;
 
 namespace ABB.Robotics.Processes.Ixdalin
 {

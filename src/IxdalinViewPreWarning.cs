@@ -585,7 +585,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 				}
 			}
 			// Update the listview with the new values, only when done so
-			BeginInvoke(new EventHandler(UpdateListView), new object[] {preWarnList});
+			BeginInvoke(new EventHandler(UpdateListView), new object[] {preWarnList, EventArgs.Empty});
 		}
 	
 		/// <summary>
@@ -626,9 +626,9 @@ namespace ABB.Robotics.Processes.Ixdalin
 
 		private void _ixdalinSystem_SaveReplyRecived(object sender, EventArgs e)
 		{
-			// A normal status means the reset was saved. Reloading 1002 makes the bars show the
-			// cleared counters.
-			if ( _ixdalinSystem.ParamReader.AllObjects[1153].status == ObjectDataStatus.normal)
+			// The save reply marks the saved object unLoaded, so an unLoaded 1153 means the reset
+			// was saved. Reloading 1002 makes the bars show the cleared counters.
+			if ( _ixdalinSystem.ParamReader.AllObjects[1153].status == ObjectDataStatus.unLoaded)
 			{
 				_ixdalinSystem.RequestSpecificObject(1002,0);
 				// Update stays disabled until UpdateListView enables it again.

@@ -232,6 +232,10 @@ namespace ABB.Robotics.Processes.Ixdalin
                         _miTimer3.Checked = true;
                         _selectedTimer = _miTimer3.Text;
                         break;
+                    case 4:
+                        _miTimer4.Checked = true;
+                        _selectedTimer = _miTimer4.Text;
+                        break;
                     default:
                         _miTimer1.Checked = true;
                         _selectedTimer = _miTimer1.Text;
@@ -325,12 +329,12 @@ namespace ABB.Robotics.Processes.Ixdalin
                 //  Check regulation mode and display corresponding params
                 if (kvp.Value.DataType == (int)globalSettings.ksr_kur)
                 {
-                    if (_ixdalinSystem.RegulationMode == RegulationModes.None)
+                    if (_ixdalinSystem.RegulationMode == RegulationModes.PHA)
                     {
                     }
                     else
                     {
-                        continue;   //   Only visible without regulation mode
+                        continue;   //   Only visible in regulation mode PHA
                     }
                 }
                 else if (kvp.Value.DataType == (int)globalSettings.r_pha)

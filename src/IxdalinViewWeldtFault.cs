@@ -216,10 +216,10 @@ namespace ABB.Robotics.Processes.Ixdalin
 					}
 					else
 					{
-						// The new item goes to the top as soon as its sequence number is greater
-						// than any listed entry's. It is appended at the end only when it is older
-						// than all of them. With sequences 9, 7 and a new 8, it is inserted at
-						// index 0 when compared with 7.
+						// The new item goes just before the first listed entry with a smaller
+						// sequence number. It is appended at the end only when it is older than
+						// all of them. With sequences 9, 7 and a new 8, it is inserted at index 1,
+						// before 7.
 						for (type = 0; type < count; type++)
 						{
 							//get the sequence of the event messages currently in the list
@@ -230,7 +230,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 	
 							if (msg.SequenceNumber > prev)
 							{
-								_lvLastWeld.Items.Insert(0, _lvItem);
+								_lvLastWeld.Items.Insert(type, _lvItem);
 								break;
 							}//end if
 

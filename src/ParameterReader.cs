@@ -153,8 +153,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         public ParameterReader() {
             StringBuilder appPath = new StringBuilder();
             appPath.Append(Path.GetDirectoryName(
-                    System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase));
-            appPath.Append("\\"); //Adding backslash to create directory path.
+                    System.Reflection.Assembly.GetExecutingAssembly().Location));
+            appPath.Append(Path.DirectorySeparatorChar); //Adding separator to create directory path.
             this._resourceDirPath = appPath.ToString();
             backgroundLoad();
         }
