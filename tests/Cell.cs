@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -32,6 +33,8 @@ namespace Ixdalin.Tests
         public Cell()
         {
             ControllerStandIn.Reset();
+            // The selected timer outlives a system; each cell starts on timer 1.
+            typeof(IxdalinSystem).GetField("_timerNum", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
             ControllerStandIn.SetGrant(Grant.ModifyRapidDataValue, true);
             ControllerStandIn.SetRapidData("bi_TimerNum", 1);
             ControllerStandIn.SetRapidData("bi_TimerCount", 1);
@@ -132,6 +135,27 @@ namespace Ixdalin.Tests
                     yield return found;
                 }
             }
+        }
+
+        /// <summary>
+        /// A private field of the add-in's own code.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Data of an object: value, position, length triples written little-endian.
+        /// </summary>
+        public static byte[] Data(int size, params int[] valuePositionLength)
+        {
+            byte[] data = new byte[size];
+            for (int i = 0; i < valuePositionLength.Length; i += 3)
+            {
+                Array.Copy(BitConverter.GetBytes(valuePositionLength[i]), 0, data, valuePositionLength[i + 1], valuePositionLength[i + 2]);
+            }
+            return data;
         }
 
         public static MenuItem Item(GTPUMasterDialog dialog, string text)
