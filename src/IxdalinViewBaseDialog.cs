@@ -386,8 +386,12 @@ namespace ABB.Robotics.Processes.Ixdalin
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
-            // Repainting after reparenting recomputes the stored value positions.
-            _headerControl.Invalidate();
+            // Repainting after reparenting recomputes the stored value positions. Disposing a
+            // shown dialog takes it from its parent after the header is gone.
+            if (_headerControl != null)
+            {
+                _headerControl.Invalidate();
+            }
         }
     } // end of class IxdalinViewBaseDialog
 
