@@ -174,6 +174,22 @@ namespace Ixdalin.Tests
         }
 
         [Fact]
+        public void TimerMenuReloadsTheOtherTimersParameters()
+        {
+            using (Cell cell = new Cell())
+            {
+                ControllerStandIn.SetRapidData("bi_TimerCount", 2);
+                cell.Timer.Seed(2, 1161, 0, Program(180, 0, "FLOOR"));
+                Screen screen = new Screen(cell);
+                Screen.Activate(screen.Tree, 0);
+                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.View.Menu.MenuItems[2].MenuItems[1].PerformClick();
+                screen.WaitFor("Weld time=180 ms", "Weld current=8.5 kA", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=FLOOR ");
+                Assert.Equal("Weld parameters - Timer2", screen.View.Text);
+            }
+        }
+
+        [Fact]
         public void TimerMenuChecksTheFourthTimer()
         {
             using (Cell cell = new Cell())
