@@ -57,6 +57,15 @@ namespace Ixdalin.Tests
                 return Rows.Items.Cast<ListViewItem>().Select(i => i.Text + "=" + i.SubItems[1].Text + " " + i.SubItems[2].Text).ToArray();
             }
 
+            /// <summary>
+            /// Opens the weld program group and waits for program 0's values.
+            /// </summary>
+            public void OpenProgramGroup()
+            {
+                Activate(Tree, 0);
+                WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+            }
+
             public void WaitFor(params string[] rows)
             {
                 Cell.Pump(() => Shown().SequenceEqual(rows));
@@ -70,8 +79,7 @@ namespace Ixdalin.Tests
             {
                 Screen screen = new Screen(cell);
                 Assert.Equal(new[] { "Weld program", "Electrode", "Timer settings", "Timer identity" }, screen.Tree.Items.Cast<ListViewItem>().Select(i => i.Text.Trim()));
-                Screen.Activate(screen.Tree, 0);
-                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.OpenProgramGroup();
                 Assert.Equal("Regulation", screen.Tree.Items[1].Text.Trim());
                 Assert.True(screen.View.Menu.MenuItems[0].Enabled);
                 Assert.False(screen.View.Menu.MenuItems[1].Enabled);
@@ -87,8 +95,7 @@ namespace Ixdalin.Tests
             using (Cell cell = new Cell())
             {
                 Screen screen = new Screen(cell);
-                Screen.Activate(screen.Tree, 0);
-                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.OpenProgramGroup();
                 Screen.Activate(screen.Rows, 0);
                 TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
                 Assert.True(pad.Visible);
@@ -141,8 +148,7 @@ namespace Ixdalin.Tests
             using (Cell cell = new Cell())
             {
                 Screen screen = new Screen(cell);
-                Screen.Activate(screen.Tree, 0);
-                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.OpenProgramGroup();
                 screen.View.Menu.MenuItems[0].PerformClick();
                 TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
                 Assert.Equal(63, pad.Max);
@@ -159,8 +165,7 @@ namespace Ixdalin.Tests
             using (Cell cell = new Cell())
             {
                 Screen screen = new Screen(cell);
-                Screen.Activate(screen.Tree, 0);
-                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.OpenProgramGroup();
                 Screen.Activate(screen.Rows, 2);
                 TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
                 pad.Target.Text = "30";
@@ -181,8 +186,7 @@ namespace Ixdalin.Tests
                 ControllerStandIn.SetRapidData("bi_TimerCount", 2);
                 cell.Timer.Seed(2, 1161, 0, Program(180, 0, "FLOOR"));
                 Screen screen = new Screen(cell);
-                Screen.Activate(screen.Tree, 0);
-                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                screen.OpenProgramGroup();
                 screen.View.Menu.MenuItems[2].MenuItems[1].PerformClick();
                 screen.WaitFor("Weld time=180 ms", "Weld current=8.5 kA", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=FLOOR ");
                 Assert.Equal("Weld parameters - Timer2", screen.View.Text);
