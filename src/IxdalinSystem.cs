@@ -467,8 +467,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         }
         public void UpdateAllTimerObjects()
         {
-            this.RequestSpecificObject(1161, 0);
-            this.RequestSpecificObject(1151, 0);
+            this.RequestSpecificObject(1161, _weldProgramNumber);
+            this.RequestSpecificObject(1151, _timerElecNumber);
             this.RequestSpecificObject(1150, 0);
             this.RequestSpecificObject(1112, 0);
             this.RequestSpecificObject(1141, 0);
@@ -814,8 +814,8 @@ namespace ABB.Robotics.Processes.Ixdalin
                             }
                         }
                         //If message was not terminate command or negative usrdef time out
-                        //will stop
-                        _requestTimeout.Enabled = false;
+                        //will stop, on the UI thread that owns the timer
+                        this.BeginInvoke(new _emptyDelegate(this.StopDIPCTimeOutTimer));
                         //If comFail was set to next state, set new state and fire event
                         if (_timerStatus != TimerStatus.ready)
                         {
@@ -979,6 +979,13 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _requestTimeout.Enabled = true;
             }
         }
+        private void StopDIPCTimeOutTimer()
+        {
+            if (_requestTimeout != null)
+            {
+                _requestTimeout.Enabled = false;
+            }
+        }
         /// <summary>
         /// Requests data from timer
         /// </summary>
@@ -1058,10 +1065,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     _currentTimerType = WeldTimerType.AC;
                     timeStr = "PST";
                 }
-                if (_currentTimerType == WeldTimerType.MFDC)
-                {
-                    _paramReader.MFMode = true;
-                }
+                _paramReader.MFMode = (_currentTimerType == WeldTimerType.MFDC);
                 // Throws when the marker is missing or fewer than 15 characters follow it; the
                 // exception is swallowed by DIPCParseIncoming's catch, so IxdalinSystemInitDone is
                 // not raised.

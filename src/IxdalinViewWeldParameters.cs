@@ -446,7 +446,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             if (!_isAuthorized)
             {
                 _lvWeldParams.Enabled = false;
-                Menu.MenuItems[3].Enabled = true;
+                if (_miTimer != null) _miTimer.Enabled = true;
             }
         }
         #endregion
@@ -581,12 +581,12 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _numpadTextbox.Focus();
                 _numPad.Visible = _numpadTextbox.Visible = true;
 
-                if (_timerType == WeldTimerType.AC)
+                if (_ixdalinSystem.WeldTimerType == WeldTimerType.AC)
                 {
                     _numPad.Min = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MinValAC);
                     _numPad.Max = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MaxValAC);
                 }
-                else if (_timerType == WeldTimerType.MFDC)
+                else if (_ixdalinSystem.WeldTimerType == WeldTimerType.MFDC)
                 {
                     _numPad.Min = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MinValMFDC);
                     _numPad.Max = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MaxValMFDC);
@@ -975,6 +975,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 
             _mode = GuiMode.NormalMode;
             UpdateGui();
+            CheckAuthorization();
         }
         /// <summary>
         /// Call back funcitn for unsaved data prompt
@@ -988,15 +989,19 @@ namespace ABB.Robotics.Processes.Ixdalin
             if (e.DialogResult == DialogResult.Yes)
                 SaveData();
 
-            if (_programTempNumber > 0)  // switch programs
+            if (_programTempNumber >= 0)  // switch programs
             {
                 _ixdalinSystem.WeldProgramNumber = _programTempNumber;
                 _programTempNumber = -1;
+                GetItemProperties();
+                UpdateGui();
             }
-            else if (_electrodeTempNumber > 0)  // switch electrode
+            else if (_electrodeTempNumber >= 0)  // switch electrode
             {
                 _ixdalinSystem.ElectrodeNumber = _electrodeTempNumber;
                 _electrodeTempNumber = -1;
+                GetItemProperties();
+                UpdateGui();
             }
             else if (_closeView)
             {
@@ -1130,6 +1135,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _ixdalinSystem.SetTimerNumber(_timerNum);
                 _ixdalinSystem.UpdateAllTimerObjects();
                 UpdateGui();
+                Text = GetMasterDialogText();
             }
             else
             {

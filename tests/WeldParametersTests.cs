@@ -66,6 +66,17 @@ namespace Ixdalin.Tests
                 WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
             }
 
+            /// <summary>
+            /// Picks a program number on the number pad.
+            /// </summary>
+            public void SelectProgram(int program)
+            {
+                View.Menu.MenuItems[0].PerformClick();
+                TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(View);
+                pad.Target.Text = program.ToString();
+                pad.Close(DialogResult.OK);
+            }
+
             public void WaitFor(params string[] rows)
             {
                 Cell.Pump(() => Shown().SequenceEqual(rows));
@@ -149,13 +160,22 @@ namespace Ixdalin.Tests
             {
                 Screen screen = new Screen(cell);
                 screen.OpenProgramGroup();
-                screen.View.Menu.MenuItems[0].PerformClick();
-                TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
-                Assert.Equal(63, pad.Max);
-                pad.Target.Text = "1";
-                pad.Close(DialogResult.OK);
+                screen.SelectProgram(1);
+                Assert.Equal(63, Cell.Find<TpsCtrlNumPadWrapper>(screen.View).Max);
                 screen.WaitFor("Weld time=320 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=ROOF R ");
                 Assert.Equal(1, screen.View.ProgramNumber);
+
+                // Back to program 0 with an unsaved edit: answered No, program 0 is shown.
+                Screen.Activate(screen.Rows, 2);
+                TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
+                pad.Target.Text = "30";
+                pad.Close(DialogResult.OK);
+                screen.SelectProgram(0);
+                Cell.Boxes.Single().Answer(DialogResult.No);
+                screen.WaitFor("Weld time=300 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=BODY SIDE L ");
+                Assert.Equal(0, screen.View.ProgramNumber);
+                Assert.False(screen.View.ActionItem.Enabled);
+                Assert.Equal(20, cell.Timer.Read(1, 1161, 1)[8]);
             }
         }
 
@@ -184,12 +204,29 @@ namespace Ixdalin.Tests
             using (Cell cell = new Cell())
             {
                 ControllerStandIn.SetRapidData("bi_TimerCount", 2);
-                cell.Timer.Seed(2, 1161, 0, Program(180, 0, "FLOOR"));
+                cell.Timer.Seed(2, 1161, 1, Program(180, 0, "FLOOR"));
                 Screen screen = new Screen(cell);
                 screen.OpenProgramGroup();
+                screen.SelectProgram(1);
+                screen.WaitFor("Weld time=320 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=ROOF R ");
                 screen.View.Menu.MenuItems[2].MenuItems[1].PerformClick();
                 screen.WaitFor("Weld time=180 ms", "Weld current=8.5 kA", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=FLOOR ");
                 Assert.Equal("Weld parameters - Timer2", screen.View.Text);
+
+                // The pad takes the MFDC timer's limits.
+                Screen.Activate(screen.Rows, 1);
+                TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
+                Assert.Equal(60, pad.Max);
+                pad.Close(DialogResult.Cancel);
+
+                // Back to the AC timer once timer 2's replies are in, the switch confirmed: its
+                // program 1 in percent.
+                Cell.Settle();
+                screen.View.Menu.MenuItems[2].MenuItems[0].PerformClick();
+                Cell.Boxes.Single().Answer(DialogResult.Yes);
+                screen.WaitFor("Weld time=320 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=ROOF R ");
+                Assert.Equal("Weld parameters - Timer1", screen.View.Text);
+                Assert.Equal(1, screen.View.ProgramNumber);
             }
         }
 
@@ -215,6 +252,11 @@ namespace Ixdalin.Tests
                 ControllerStandIn.SetGrant(Grant.ModifyRapidDataValue, false);
                 Screen screen = new Screen(cell);
                 Assert.Equal("Access denied", Cell.Boxes.Single().Text);
+                Assert.False(screen.Rows.Enabled);
+
+                screen.OpenProgramGroup();
+                screen.SelectProgram(1);
+                Assert.Equal(1, screen.View.ProgramNumber);
                 Assert.False(screen.Rows.Enabled);
             }
         }

@@ -67,13 +67,15 @@ namespace ABB.Robotics.Tps.Controls
 
     /// <summary>
     /// A number pad that writes into its Target text box and closes with OK or Cancel; with
-    /// DisplayLimits it shows Min and Max and takes OK only for a number between them.
+    /// DisplayLimits it shows Min and Max and takes OK only for a number between them. Closing
+    /// puts it back at the place and size it was created with.
     /// </summary>
     public class TpsCtrlNumPadWrapper : UserControl
     {
         private readonly Label _limits = new Label();
         private readonly Button _point;
         private readonly Button _sign;
+        private readonly Rectangle _home;
 
         public event EventHandler Closed;
 
@@ -100,6 +102,7 @@ namespace ABB.Robotics.Tps.Controls
             _sign = (Button)Controls["-"];
             _point = (Button)Controls["."];
             Visible = false;
+            _home = Bounds;
         }
 
         private bool _displayLimits;
@@ -157,6 +160,7 @@ namespace ABB.Robotics.Tps.Controls
             }
             DialogResult = result;
             Visible = false;
+            Bounds = _home;
             if (Closed != null)
             {
                 Closed(this, EventArgs.Empty);
