@@ -523,10 +523,10 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _timerNum = (int)(double)numTimerNum;
                 // Cleared until the 1110 reply fills it again in _paramReader_loadedObj.
                 _timerType = "";
-                RequestTimerInitObject();
                 // Adds another subscription on every call; a handler subscribed twice runs twice
-                // per 1110 reply.
+                // per 1110 reply. Subscribed before the request, so a quick reply is not missed.
                 this.loadedObj += new LoadedObjEventHandler(this._paramReader_loadedObj);
+                RequestTimerInitObject();
             }
             catch (Exception e)
             {
