@@ -14,8 +14,7 @@ namespace ABB.Robotics.Processes.Ixdalin
     {
         #region FIELDS
         /// <summary>
-        /// Taken from the controller; Dispose below disposes it, even though this class did not
-        /// create it.
+        /// Taken from the controller, which owns it; Dispose below only drops the reference.
         /// </summary>
         private IOSystem _ioSystem;
         //held them in variables to prevent garbage collector from doing bad work outside the loop !
@@ -117,7 +116,6 @@ namespace ABB.Robotics.Processes.Ixdalin
 
                 if (_ioSystem != null)
                 {
-                    _ioSystem.Dispose();
                     _ioSystem = null;
                 }
             }
@@ -256,9 +254,11 @@ namespace ABB.Robotics.Processes.Ixdalin
         {
             try
             {
-                // Throws when _digital is null, and then Dispose rethrows before reaching the null
-                // check below.
-                _digital.Changed -= new SignalChangedEventHandler(this._statusSignal_Changed);
+                // A signal the controller lacks has nothing to unsubscribe from.
+                if (_digital != null)
+                {
+                    _digital.Changed -= new SignalChangedEventHandler(this._statusSignal_Changed);
+                }
             }
             catch (Exception e)
             {

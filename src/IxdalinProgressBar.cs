@@ -79,6 +79,8 @@ namespace ABB.Robotics.Processes.Ixdalin
 				{
 					_valueWarning = value;
 				}
+				// A shown bar is painted again with the new level.
+				Invalidate();
 			} 
 		}
 
@@ -96,6 +98,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 				{
 					_valueAlert = value;
 				}
+				Invalidate();
 			} 
 		}
 
@@ -115,6 +118,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 				{
 					_currentValue = value;
 				}
+				Invalidate();
 			} 
 		}
 
@@ -173,7 +177,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 				{
 					myBrushOk.Color = _colorWarning;	// Yellow
 				}
-				else if (_currentValue > _valueAlert)
+				else if (_currentValue >= _valueAlert)
 				{
 					myBrushOk.Color = _colorAlert;		// Red
 				}

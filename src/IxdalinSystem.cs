@@ -154,10 +154,19 @@ namespace ABB.Robotics.Processes.Ixdalin
             }
             //New timer reader
             _paramReader = new ParameterReader();
-            // SetTimerNumber and _paramReader_InitDone each add _paramReader_loadedObj and each
-            // send request 1110; the handler removes only one subscription per reply.
-            SetTimerNumber(_timerNum);
-            CheckNoOfConnectedTimers();
+            // SetTimerNumber and _paramReader_InitDone each send request 1110; each keeps a
+            // single _paramReader_loadedObj subscription, which the first reply removes.
+            try
+            {
+                SetTimerNumber(_timerNum);
+                CheckNoOfConnectedTimers();
+            }
+            catch (Exception e)
+            {
+                // The listener is running: the quit message ends it and releases the queues.
+                Terminate();
+                throw e;
+            }
             //To load result details follow cycle
             this._paramReader_InitDone(null, new EventArgs());
             //Subscribe to changes in any last weld data
@@ -338,9 +347,13 @@ namespace ABB.Robotics.Processes.Ixdalin
                     if (_controller != null)
                     {
                         Cursor.Current = Cursors.WaitCursor;
-                        // Blocks the UI thread until the listener ends; if the quit message never
-                        // produces a reply, Dispose waits here indefinitely.
-                        _DIPCListeningThread.Join();
+                        // Waits until the listener ends, handling the UI thread's messages so that
+                        // a reply the listener is passing to this thread can run; if the quit
+                        // message never produces a reply, Dispose waits here indefinitely.
+                        while (!_DIPCListeningThread.Join(50))
+                        {
+                            Application.DoEvents();
+                        }
                         _controller.Dispose();
                         _controller = null;
                         Cursor.Current = Cursors.Default;
@@ -511,8 +524,6 @@ namespace ABB.Robotics.Processes.Ixdalin
         public void SetTimerNumber(int timerNum)
         {
             RapidData rdTimerNum = null;
-            // Replaces _controller with a new Controller without disposing the previous one.
-            _controller = new Controller();
             try
             {
                 Num numTimerNum = new Num((double)timerNum);
@@ -523,8 +534,9 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _timerNum = (int)(double)numTimerNum;
                 // Cleared until the 1110 reply fills it again in _paramReader_loadedObj.
                 _timerType = "";
-                // Adds another subscription on every call; a handler subscribed twice runs twice
-                // per 1110 reply. Subscribed before the request, so a quick reply is not missed.
+                // One subscription at a time, made before the request, so a quick reply is not
+                // missed.
+                this.loadedObj -= new LoadedObjEventHandler(this._paramReader_loadedObj);
                 this.loadedObj += new LoadedObjEventHandler(this._paramReader_loadedObj);
                 RequestTimerInitObject();
             }
@@ -667,8 +679,6 @@ namespace ABB.Robotics.Processes.Ixdalin
         private void CheckNoOfConnectedTimers()
         {
             RapidData rdTimerCount = null;
-            // Replaces _controller with a new Controller without disposing the previous one.
-            _controller = new Controller();
             try
             {
                 rdTimerCount = _controller.Rapid.GetRapidData("bi_TimerCount");
@@ -1089,6 +1099,7 @@ namespace ABB.Robotics.Processes.Ixdalin
         /// <param name="e"></param>
         private void _paramReader_InitDone(object sender, EventArgs e)
         {
+            this.loadedObj -= new LoadedObjEventHandler(this._paramReader_loadedObj);
             this.loadedObj += new LoadedObjEventHandler(this._paramReader_loadedObj);
             if (this.InvokeRequired)
             {

@@ -159,10 +159,12 @@ namespace ABB.Robotics.Processes.Ixdalin
                 }
 
                 // The cache is updated before the event is raised, so subscribers reading
-                // OperatingMode see the new mode.
-                if (OperatingModeChangedEvent != null)
+                // OperatingMode see the new mode. The handlers are read once, as a subscriber may
+                // leave on another thread meanwhile.
+                EventHandler handler = OperatingModeChangedEvent;
+                if (handler != null)
                 {                    
-                    OperatingModeChangedEvent.Invoke(this, EventArgs.Empty);                    
+                    handler.Invoke(this, EventArgs.Empty);                    
                 }
             }
             catch (Exception ex)
@@ -189,9 +191,10 @@ namespace ABB.Robotics.Processes.Ixdalin
                 }
 
                 // IsExecuting is updated before subscribers are notified.
-                if (ExecutionStatusChangedEvent != null)
+                EventHandler handler = ExecutionStatusChangedEvent;
+                if (handler != null)
                 {
-                    ExecutionStatusChangedEvent.Invoke(this, EventArgs.Empty);
+                    handler.Invoke(this, EventArgs.Empty);
                 }
             }
             catch(Exception ex)
@@ -208,9 +211,15 @@ namespace ABB.Robotics.Processes.Ixdalin
             try
             {
                 // Removal with a fresh delegate works because delegates compare equal on target
-                // and method.
-                _rapid.ExecutionStatusChanged -= new ExecutionStatusChangedEventHandler(this._onExecutionStatusChanged);
-                _controller.OperatingModeChanged -= new OperatingModeChangedEventHandler(this._onOperatingModeChanged);
+                // and method. A second Dispose finds both references already dropped.
+                if (_rapid != null)
+                {
+                    _rapid.ExecutionStatusChanged -= new ExecutionStatusChangedEventHandler(this._onExecutionStatusChanged);
+                }
+                if (_controller != null)
+                {
+                    _controller.OperatingModeChanged -= new OperatingModeChangedEventHandler(this._onOperatingModeChanged);
+                }
 
                 // Only the controller reference is dropped here, while the Rapid object is
                 // disposed.
@@ -379,7 +388,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             // This builds on the program value position, so it must stay after line 351. With a
             // program label 60 wide and an electrode label 70 wide: 450 + 45 + 10 + 70 = 575.
             _electrNrValueXPos = _progNrValueXPos + _VALUE__PLACEHOLDER + _TEXT_SPACING + _ElecNrLenStr;                        
-            _paintHeader.Dispose();
+            // The Graphics belongs to the paint event; it is not disposed here.
             _paintHeader = null;                        
         }
 

@@ -542,52 +542,82 @@ namespace ABB.Robotics.Processes.Ixdalin
 			int remainingParts = noOfElectrodes;
 			int maxElectrodes = _ixdalinSystem.MaxNoElectrodes;
 
-			for (int i = 0; i < noOfElectrodes; i++)
+			try
 			{
-				// Given the actual wear & status of every electrode, check the remaining parts
-				// in another array and see if a warning or not should appear
-				
-				// Run through the telegram which look like ( 7a 80 06 04 prio status wear wear...)
-				int ptr = (noOfElectrodes * 2) + i *2 + offset;
-				// Integer division by 100 truncates toward zero. An electrode whose result is not
-				// above 0 is skipped.
-				long wear = (Convert.ToInt16(System.BitConverter.ToInt16(telegram,ptr))/100);
-				
-				if (wear>0)
+				for (int i = 0; i < noOfElectrodes; i++)
 				{
-					preWarn = new PreWarningData();
-					preWarn.ElectrodeNo = i;
-					preWarn.Wear = wear;
-
-					ptr = i + offset;
-					preWarn.Status = System.BitConverter.ToInt16(telegram, ptr);
-					ptr = (noOfElectrodes * 4) + i *2 + offset;
-					preWarn.RemParts = System.BitConverter.ToInt16(telegram, ptr);
-
-					// Request electrode specific data too
-					_ixdalinSystem.RequestSpecificObject(1151, i);
-					if (_requestElectrodeInfo.WaitOne(2000, false))
+					// Given the actual wear & status of every electrode, check the remaining parts
+					// in another array and see if a warning or not should appear
+				
+					// Run through the telegram which look like ( 7a 80 06 04 prio status wear wear...)
+					int ptr = (noOfElectrodes * 2) + i *2 + offset;
+					// Integer division by 100 truncates toward zero. An electrode whose result is not
+					// above 0 is skipped.
+					long wear = (Convert.ToInt16(System.BitConverter.ToInt16(telegram,ptr))/100);
+				
+					if (wear>0)
 					{
-						electrodeTelegram = _ixdalinSystem.ParamReader.AllObjects[1151].telegram;
-						// These 32-bit values are divided by 10 as integers before being stored.
-						preWarn.MaxWear1 = System.BitConverter.ToInt32(electrodeTelegram, 10+offset)/10; 
-						preWarn.MaxDress = System.BitConverter.ToInt16(electrodeTelegram, 14+offset);
-						preWarn.WarningWear1 = System.BitConverter.ToInt32(electrodeTelegram, 2+offset)/10;
-						preWarn.DressRequest = System.BitConverter.ToInt32(electrodeTelegram, 28+offset)/10; 
+						preWarn = new PreWarningData();
+						preWarn.ElectrodeNo = i;
+						preWarn.Wear = wear;
+
+						ptr = i * 2 + offset;
+						preWarn.Status = System.BitConverter.ToInt16(telegram, ptr);
+						ptr = (noOfElectrodes * 4) + i *2 + offset;
+						preWarn.RemParts = System.BitConverter.ToInt16(telegram, ptr);
+
+						// Request electrode specific data too
+						_ixdalinSystem.RequestSpecificObject(1151, i);
+						if (_requestElectrodeInfo.WaitOne(2000, false))
+						{
+							electrodeTelegram = _ixdalinSystem.ParamReader.AllObjects[1151].telegram;
+							// These 32-bit values are divided by 10 as integers before being stored.
+							preWarn.MaxWear1 = System.BitConverter.ToInt32(electrodeTelegram, 10+offset)/10; 
+							preWarn.MaxDress = System.BitConverter.ToInt16(electrodeTelegram, 14+offset);
+							preWarn.WarningWear1 = System.BitConverter.ToInt32(electrodeTelegram, 2+offset)/10;
+							preWarn.DressRequest = System.BitConverter.ToInt32(electrodeTelegram, 28+offset)/10; 
 						
-						// Add electrode information to the collection
-						preWarnList.Add(preWarn);
-					}
-					else
-					{
-						// If any reply takes longer than 2 s, the whole refresh is dropped and
-						// nothing is posted to the list.
-						return;
+							// Add electrode information to the collection
+							preWarnList.Add(preWarn);
+						}
+						else
+						{
+							// If any reply takes longer than 2 s, the whole refresh is dropped and
+							// nothing is posted to the list; Update becomes usable again.
+							BeginInvoke(new _emptyDelegate(this.EndWait));
+							return;
+						}
 					}
 				}
+				// Update the listview with the new values, only when done so
+				BeginInvoke(new EventHandler(UpdateListView), new object[] {preWarnList, EventArgs.Empty});
 			}
-			// Update the listview with the new values, only when done so
-			BeginInvoke(new EventHandler(UpdateListView), new object[] {preWarnList, EventArgs.Empty});
+			catch (ObjectDisposedException)
+			{
+				// The view was closed while the worker waited: its wait handle is closed.
+			}
+			catch (InvalidOperationException)
+			{
+				// The view was closed before the result could be posted.
+			}
+		}
+
+		/// <summary>
+		/// Posted by the worker threads when they end without a list update: Update is usable
+		/// again and the wait cursor ends.
+		/// </summary>
+		private void EndWait()
+		{
+			_upDateView.Enabled = true;
+			Cursor.Current = Cursors.Default;
+		}
+
+		/// <summary>
+		/// Disables a menu item on the UI thread for the worker and listener threads.
+		/// </summary>
+		private void DisableItem(object sender, EventArgs e)
+		{
+			((MenuItem)sender).Enabled = false;
 		}
 	
 		/// <summary>
@@ -596,33 +626,45 @@ namespace ABB.Robotics.Processes.Ixdalin
 		/// </summary>
 		private void ResetCountersThread()
 		{
-			// Reset the values
-			_ixdalinSystem.RequestSpecificObject(1153,_ixdalinSystem.ElectrodeNumber);
-			// Waits up to 1 s for the 1153 reply. On timeout, nothing is changed.
-			if (_resetElectrode.WaitOne(1000, false))
+			try
 			{
+				// Reset the values
+				_ixdalinSystem.RequestSpecificObject(1153,_ixdalinSystem.ElectrodeNumber);
+				// Waits up to 1 s for the 1153 reply. On timeout, nothing is changed.
+				if (_resetElectrode.WaitOne(1000, false))
+				{
 
-				int offset = (int)ParameterReader.OFFSET;
-				byte[] ArrTmp = _ixdalinSystem.ParamReader.AllObjects[1153].telegram;
+					int offset = (int)ParameterReader.OFFSET;
+					byte[] ArrTmp = _ixdalinSystem.ParamReader.AllObjects[1153].telegram;
             
-				// Change the electrode date
-				ArrTmp[6 + offset] = 0;
-				ArrTmp[7 + offset] = 0;
-				ArrTmp[8 + offset] = 0;
-				ArrTmp[9 + offset] = 0;
+					// Change the electrode date
+					ArrTmp[6 + offset] = 0;
+					ArrTmp[7 + offset] = 0;
+					ArrTmp[8 + offset] = 0;
+					ArrTmp[9 + offset] = 0;
             
-				ArrTmp[18 + offset] = 0;
-				ArrTmp[19 + offset] = 0;
+					ArrTmp[18 + offset] = 0;
+					ArrTmp[19 + offset] = 0;
 
-				// Marking the object as changed is what makes saveElectrodeReset write it back.
-				_ixdalinSystem.ParamReader.AllObjects[1153].status = ObjectDataStatus.changed;
+					// Marking the object as changed is what makes saveElectrodeReset write it back.
+					_ixdalinSystem.ParamReader.AllObjects[1153].status = ObjectDataStatus.changed;
 			
-				_ixdalinSystem.saveElectrodeReset();
-				_upResetView.Enabled = false;	// avoid multiple clicks 
+					_ixdalinSystem.saveElectrodeReset();
+					// avoid multiple clicks 
+					BeginInvoke(new EventHandler(DisableItem), new object[] {_upResetView, EventArgs.Empty});
+				}
+				else
+				{
+					BeginInvoke(new _emptyDelegate(this.EndWait));
+				}
 			}
-			else
+			catch (ObjectDisposedException)
 			{
-				Cursor.Current = Cursors.Default;
+				// The view was closed while the reset waited: its wait handle is closed.
+			}
+			catch (InvalidOperationException)
+			{
+				// The view was closed before the reset could be posted.
 			}
 		}
 
@@ -633,8 +675,9 @@ namespace ABB.Robotics.Processes.Ixdalin
 			if ( _ixdalinSystem.ParamReader.AllObjects[1153].status == ObjectDataStatus.unLoaded)
 			{
 				_ixdalinSystem.RequestSpecificObject(1002,0);
-				// Update stays disabled until UpdateListView enables it again.
-				_upDateView.Enabled = false;
+				// Update stays disabled until UpdateListView enables it again. This runs on the
+				// listener thread, so the menu is changed on the UI thread.
+				BeginInvoke(new EventHandler(DisableItem), new object[] {_upDateView, EventArgs.Empty});
 			}
 		}
 		
@@ -662,12 +705,16 @@ namespace ABB.Robotics.Processes.Ixdalin
 		{
 			_opMode = _ixdalinSystem.GlobalState.OperatingMode;
 			
-			// Enable the reset when not in automatic mode
-			if (_opMode != CtrlOperatingMode.Auto)
+			// Enable the reset when not in automatic mode and the user may modify the data
+			if (_opMode != CtrlOperatingMode.Auto && _isAuthorized)
 			{
 				// This only enables Reset. The next refresh or selection change can disable it
 				// again.
 				_upResetView.Enabled = true;
+			}
+			else
+			{
+				_upResetView.Enabled = false;
 			}
 		}
 

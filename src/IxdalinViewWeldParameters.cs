@@ -112,6 +112,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 
                     if (_ixdalinSystem != null)
                     {
+                        _ixdalinSystem.loadedObj -= new LoadedObjEventHandler(ParamReader_loadedObj);
                         _ixdalinSystem.SaveReplyRecived -= new EventHandler(_ixdalinSystem_SaveReplyRecived);
                         _ixdalinSystem.Object1161Updated -= new EventHandler(_ixdalinSystem_Object1161Updated);
                     }
@@ -377,7 +378,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     prog.Enabled = true;
             }
 
-            if (selectItem > -1 && _lvWeldParams.Items.Count >= selectItem)
+            if (selectItem > -1 && _lvWeldParams.Items.Count > selectItem)
             {
                 _lvWeldParams.SelectedIndex = selectItem;
                 _lvWeldParams.EnsureVisible(selectItem);
@@ -937,7 +938,8 @@ namespace ABB.Robotics.Processes.Ixdalin
             }
             else if (_mode == GuiMode.SetProgNrMode)
             {
-                int programTempNumber = Convert.ToInt32(_numPad.Target.Text);
+                // The text is read only after OK; a cancelled pad may hold any text.
+                int programTempNumber = (_numPad.DialogResult == DialogResult.OK) ? Convert.ToInt32(_numPad.Target.Text) : -1;
                 if (_numPad.DialogResult == DialogResult.OK && programTempNumber != _ixdalinSystem.WeldProgramNumber)
                 {
                     if (_ixdalinParams.dataChanged)
@@ -955,7 +957,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             }
             else if (_mode == GuiMode.SetElectrNrMode)
             {
-                int electrodeTempNumber = Convert.ToInt32(_numPad.Target.Text);
+                int electrodeTempNumber = (_numPad.DialogResult == DialogResult.OK) ? Convert.ToInt32(_numPad.Target.Text) : -1;
                 if (_numPad.DialogResult == DialogResult.OK && _ixdalinSystem.ElectrodeNumber != electrodeTempNumber)
                 {
                     if (_ixdalinParams.dataChanged)
@@ -1136,6 +1138,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _ixdalinSystem.UpdateAllTimerObjects();
                 UpdateGui();
                 Text = GetMasterDialogText();
+                CheckAuthorization();
             }
             else
             {

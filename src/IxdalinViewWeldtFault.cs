@@ -73,6 +73,8 @@ namespace ABB.Robotics.Processes.Ixdalin
 				_controller.EventLog.MessageWritten -= new ABB.Robotics.Controllers.EventLogDomain.MessageWrittenEventHandler(anEventLog_MessageWritten);
 
 				if (_eventMessage   != null) { _eventMessage.Dispose(); _eventMessage = null; }
+				// The listed messages are kept in the items' tags until the view closes.
+				foreach (ABB.Robotics.Tps.Windows.Forms.ListViewItem item in _lvLastWeld.Items) { ((EventLogMessage)item.Tag).Dispose(); }
 				if (_lvLastWeld		!= null) { _lvLastWeld.Dispose(); _lvLastWeld = null; }
 				if (_lblToOpen		!= null) { _lblToOpen.Dispose(); _lblToOpen = null; }
 				if (_controller		!= null) { _controller.Dispose(); _controller = null; }
@@ -156,10 +158,10 @@ namespace ABB.Robotics.Processes.Ixdalin
 
 				category = _controller.EventLog.GetCategory(cat);
 
+				// A listed message stays as its item's tag; the others are disposed there.
 				foreach (EventLogMessage categoryMessage in category.Messages)
 				{
 					AddEventMessageToListView(categoryMessage, false);
-					categoryMessage.Dispose();
 				}//end foreach (EventLogMessage categoryMessage in category.Messages)
 			}//end try
 			catch (System.Exception) 
@@ -199,13 +201,14 @@ namespace ABB.Robotics.Processes.Ixdalin
 					_lvItem.Tag = msg;
 
 					// The list is kept newest first, so when it already holds _maxNoOfWeldFaults
-					// items the last (oldest) one is dropped to make room. The count never goes
-					// above 20.
+					// items the last (oldest) one is dropped with its message to make room. The
+					// count never goes above 20.
 					int count = _lvLastWeld.Items.Count;
 					if (count >= _maxNoOfWeldFaults)
 					{
+						((EventLogMessage)_lvLastWeld.Items[count-1].Tag).Dispose();
 						_lvLastWeld.Items[count-1].Dispose();
-						_lvLastWeld.Items[count-1] = null;
+						_lvLastWeld.Items.RemoveAt(count-1);
 						count--;
 					}//end if (count >= _maxNoOfWeldFaults)
 
@@ -225,7 +228,6 @@ namespace ABB.Robotics.Processes.Ixdalin
 							//get the sequence of the event messages currently in the list
 							listMessage = (EventLogMessage) _lvLastWeld.Items[type].Tag;
 							prev = listMessage.SequenceNumber;
-							listMessage.Dispose();
 							listMessage = null;
 	
 							if (msg.SequenceNumber > prev)
@@ -248,6 +250,11 @@ namespace ABB.Robotics.Processes.Ixdalin
 						_lvLastWeld.Refresh();
 					}//end if (refresh) 
 				}//end if ((msg.Number >= 700
+				else
+				{
+					// A message that is not listed is not kept.
+					msg.Dispose();
+				}
 
 			}//end try
 			catch (System.Exception) 
@@ -283,20 +290,13 @@ namespace ABB.Robotics.Processes.Ixdalin
 	
 				_eventMessage = new EventMessage(_tpsRm);
 
+				// The message stays with its item, so it is not disposed here.
 				_eventMessage.ShowEvent(eMsg);
 				_eventMessage.ShowMe(this);
 			}//end try
 			catch (System.Exception) 
 			{
 			}
-			finally
-			{
-				if(null != eMsg)
-				{
-					eMsg.Dispose();
-					eMsg = null;
-				}//end if
-			}//end finally
 		}// end _lvLastWeld_ItemActivate
 
 
@@ -320,13 +320,14 @@ namespace ABB.Robotics.Processes.Ixdalin
 
 				eMsg = margs.Message;
 
-				// Only IxdalinWelding messages reach the list. The message is disposed in finally
-				// whether or not it was added.
+				// Only IxdalinWelding messages reach the list, which keeps or disposes them. Any
+				// other message is disposed in finally.
 				ABB.Robotics.Controllers.EventLogDomain.CategoryType cat = eMsg.CategoryType;
 
 				if (cat == CategoryType.IxdalinWelding)
 				{
 					AddEventMessageToListView(eMsg, true);
+					eMsg = null;
 				}//end if (cat == CategoryType.IxdalinWelding)
 			}//end try
 			catch(System.Exception)

@@ -345,10 +345,11 @@ namespace ABB.Robotics.Processes.Ixdalin
             _rootElements = new Dictionary<string, rootParamStruct>();
             rootParamStruct tableRow = new rootParamStruct();
             string nodeSymName = "";
+            XmlTextReader reader = null;
             try {
                 // Each tag's text is read as the reader passes it; a row is committed when the
                 // reader reaches the row element again, i.e. its end tag or the next row start.
-                XmlTextReader reader = new XmlTextReader(new StreamReader(this._resourceDirPath + TREEVIEW_FILE));
+                reader = new XmlTextReader(new StreamReader(this._resourceDirPath + TREEVIEW_FILE));
                 // No resolver, so external entities in the exported files are not fetched.
                 reader.XmlResolver = null;
                 while (reader.Read()) {
@@ -384,10 +385,11 @@ namespace ABB.Robotics.Processes.Ixdalin
                         tableRow = new rootParamStruct();
                     }
                 }
-                reader.Close();
-                reader = null;
             } catch (Exception e) {
                 e.ToString();
+            } finally {
+                if (reader != null) reader.Close();
+                reader = null;
             }
 
         }
@@ -458,9 +460,9 @@ namespace ABB.Robotics.Processes.Ixdalin
                         e.ToString();
                     }
                     if (nameStr != "" && reader.Name == SCREENPAR_ROW) {
-                        // Rows are dropped if their screen is not a root element or DataType is 0
-                        // or unparsable.
-                        if (_rootElements.ContainsKey(tableRow.screenStr) && tableRow.DataType!=0) {
+                        // Rows are dropped if they name no screen, their screen is not a root
+                        // element or DataType is 0 or unparsable.
+                        if (tableRow.screenStr != null && _rootElements.ContainsKey(tableRow.screenStr) && tableRow.DataType!=0) {
                             KeyValuePair<string, WeldParamStruct> row = new KeyValuePair<string, WeldParamStruct>(nameStr,tableRow);
                             // Creates an empty object entry for every referenced object, so
                             // loadObjectTypes and loadObject know it.
@@ -493,8 +495,9 @@ namespace ABB.Robotics.Processes.Ixdalin
             string timerType="";
             // A fresh array per row is needed because the dictionary keeps a reference to it.
             int[] progAndElectrodes = new int[2];
+            XmlTextReader reader = null;
             try {
-                XmlTextReader reader = new XmlTextReader(new StreamReader(this._resourceDirPath + TIMERTYPE_FILE));
+                reader = new XmlTextReader(new StreamReader(this._resourceDirPath + TIMERTYPE_FILE));
                 reader.XmlResolver = null;
                 while (reader.Read()) {
                     switch (reader.Name) {
@@ -516,15 +519,16 @@ namespace ABB.Robotics.Processes.Ixdalin
                         progAndElectrodes = new int[2];
                     }
                 }
-                reader.Close();
-                reader = null;
             } catch (Exception e) {
                 e.ToString();
+            } finally {
+                if (reader != null) reader.Close();
+                reader = null;
             }
         }
 
         private void loadObjectTypes() {
-            XmlTextReader reader;
+            XmlTextReader reader = null;
             int obj = 0;
             int type = 0;
 
@@ -550,16 +554,17 @@ namespace ABB.Robotics.Processes.Ixdalin
                         type = 0;
                     }
                 }
-                reader.Close();
-                reader = null;
             } catch (Exception e) {
                 e.ToString();
+            } finally {
+                if (reader != null) reader.Close();
+                reader = null;
             }
 
         }
         private void loadParamUnits() {
             _unitTranslation = new Dictionary<int, string>();
-            XmlTextReader reader;
+            XmlTextReader reader = null;
             int unit = -1;
             string translation = "";
             try{
@@ -583,15 +588,16 @@ namespace ABB.Robotics.Processes.Ixdalin
                         translation = "";
                     }
                 }
-                reader.Close();
-                reader = null;
             } catch (Exception e) {
                 e.ToString();
+            } finally {
+                if (reader != null) reader.Close();
+                reader = null;
             }
         }
         private void loadDrpLists() {
             _drpListInfo = new Dictionary<int, Dictionary<int, string>>();
-            XmlTextReader reader;
+            XmlTextReader reader = null;
             int cboNr = 0;
             int cboIdx=0;
             string cboTxt="";
@@ -629,10 +635,11 @@ namespace ABB.Robotics.Processes.Ixdalin
                         cboContainer = null;
                     }
                 }
-                reader.Close();
-                reader = null;
             } catch (Exception e) {
                 e.ToString();
+            } finally {
+                if (reader != null) reader.Close();
+                reader = null;
             }
 
 

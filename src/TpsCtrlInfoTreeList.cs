@@ -169,6 +169,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     }
                 }
                     
+                attr.Dispose();
             }
             catch ( Exception ) { }
         }

@@ -77,8 +77,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         public TpsViewIxdalinWelcome()
         {
             // Any start-up failure shows a message box whose callback replaces the screen with an
-            // error panel. If the failure comes before _tpsRm is set, building the message text
-            // itself throws.
+            // error panel. If the failure comes before _tpsRm is set, only the error itself is
+            // shown.
             try
             {   
            // construct resource manager for texts in the strings dll
@@ -114,8 +114,8 @@ namespace ABB.Robotics.Processes.Ixdalin
                 GTPUMessageBox.Show(
                 this,
                 new MessageBoxEventHandler(StartUpFailure),
-                _tpsRm.GetString("BOSCHEXE_TXT_UNEXEERROR") + "\n" + e.ToString(),
-                _tpsRm.GetString("BOSCHEXE_TXT_STARTUPERROR"),
+                (_tpsRm == null ? "" : _tpsRm.GetString("BOSCHEXE_TXT_UNEXEERROR") + "\n") + e.ToString(),
+                _tpsRm == null ? "" : _tpsRm.GetString("BOSCHEXE_TXT_STARTUPERROR"),
                 MessageBoxIcon.Error,
                 MessageBoxButtons.OK);
             }
@@ -203,9 +203,8 @@ namespace ABB.Robotics.Processes.Ixdalin
                     {
                         _tpsRm = null;
                     }
-                    // UnSubscribe only acts while _isSubscribing is false, so after a successful
-                    // Subscribe it does nothing; the explicit removals below are what actually
-                    // detach the handlers.
+                    // UnSubscribe detaches what Subscribe attached; the removals below repeat it
+                    // for a subscription that failed part way.
                     UnSubscribe();
                     if (_ixdalinSystem != null)
                     {
@@ -382,10 +381,11 @@ namespace ABB.Robotics.Processes.Ixdalin
         {
             try
             {
-                if (!_isSubscribing)
+                if (_isSubscribing)
                 {   if (_ixdalinSystem != null)
                     {
                       _ixdalinSystem.TimerConnectionStatusChanged -= new EventHandler(_ixdalinSystem_TimerConnectionStatusChanged);
+                      _ixdalinSystem.IxdalinSystemInitDone -= new EventHandler(this._ixdalinSystem_IxdalinSystemInitDone);
                       _ixdalinSystem.GlobalState.OperatingModeChanged -= new EventHandler(on_GlobalState_OperatingModeChanged);
                       _ixdalinSystem.GlobalState.ExecutionStatusChanged -= new EventHandler(GlobalState_ExecutionStatusChanged);
                     }
@@ -703,7 +703,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             introLabel.BackColor = Color.LightSteelBlue;
             introLabel.Location = new Point(50, 50);
             introLabel.Font = TpsFont.Font16b;
-            introLabel.Text = _tpsRm.GetString("BOSCHEXE_TXT_UNABLETOCREATE");
+            introLabel.Text = (_tpsRm == null) ? "" : _tpsRm.GetString("BOSCHEXE_TXT_UNABLETOCREATE");
             introLabel.TextAlign = ContentAlignment.TopCenter;
 
             _introPanel = new Panel();

@@ -28,6 +28,25 @@ namespace Ixdalin.Tests
         }
 
         [Fact]
+        public void RowWithoutAScreenIsSkipped()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(ParameterReader).Assembly.Location), "tabScreenPar_export.xml");
+            string table = System.IO.File.ReadAllText(path);
+            int screen = table.IndexOf("<ScreenStr>");
+            try
+            {
+                System.IO.File.WriteAllText(path, table.Remove(screen, table.IndexOf("</ScreenStr>") + 12 - screen));
+                ParameterReader reader = new ParameterReader();
+                Assert.Equal(10, reader.getParam("Weld time").pos);
+                Assert.NotNull(reader.getParam("Warning wear"));
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(path, table);
+            }
+        }
+
+        [Fact]
         public void TimerTypesAndUnits()
         {
             ParameterReader reader = new ParameterReader();

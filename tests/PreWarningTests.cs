@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -109,10 +110,75 @@ namespace Ixdalin.Tests
             using (Cell cell = new Cell())
             {
                 ControllerStandIn.SetGrant(Grant.ModifyRapidDataValue, false);
+                SeedElectrodes(cell, 1);
                 cell.StartReady();
-                IxdalinViewPreWarning view = cell.Open<IxdalinViewPreWarning>(0);
+                IxdalinViewPreWarning view;
+                ListView list = OpenList(cell, out view);
                 Assert.Equal("Access denied", Cell.Boxes.Single().Text);
-                Assert.False(Cell.Find<ListView>(view).Enabled);
+                Assert.False(list.Enabled);
+
+                // Leaving automatic mode does not enable Reset either.
+                ControllerStandIn.OperatingMode = ControllerOperatingMode.Auto;
+                ControllerStandIn.OperatingMode = ControllerOperatingMode.Manual;
+                Cell.Settle();
+                Assert.False(Cell.Item(view, "Reset").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ElectrodeWithoutReplyKeepsTheListAndUpdateUsable()
+        {
+            using (Cell cell = new Cell())
+            {
+                SeedElectrodes(cell, 1);
+                cell.StartReady();
+                // After an Update's 1002 reply, 1: the timer stops answering; 2: the view is closed.
+                int afterUpdate = 0;
+                IxdalinViewPreWarning view = null;
+                Cell.Field<IxdalinSystem>(cell.View, "_ixdalinSystem").loadedObj += (s, e) =>
+                {
+                    if (e.obj == 1002 && afterUpdate == 1) cell.Timer.Connected = false;
+                    if (e.obj == 1002 && afterUpdate == 2) view.CancelItem.PerformClick();
+                };
+                ListView list = OpenList(cell, out view);
+                MenuItem update = Cell.Item(view, "Update");
+                afterUpdate = 1;
+                update.PerformClick();
+                Assert.False(update.Enabled);
+                Cell.Pump(() => update.Enabled);
+                Assert.Equal(new[] { "1200", "300" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+
+                // Closed as the reply comes in: the worker it starts ends quietly.
+                Exception unhandled = null;
+                UnhandledExceptionEventHandler watch = (s, e) => unhandled = (Exception)e.ExceptionObject;
+                AppDomain.CurrentDomain.UnhandledException += watch;
+                cell.Timer.Connected = true;
+                afterUpdate = 2;
+                update.PerformClick();
+                Cell.Pump(() => view.IsDisposed);
+                Cell.Settle(2500);
+                AppDomain.CurrentDomain.UnhandledException -= watch;
+                Assert.Null(unhandled);
+                Assert.True(view.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void BarAtTheAlertLevelIsRedAndRepaintsOnChange()
+        {
+            using (Form form = new Form())
+            {
+                IxdalinProgressBar bar = new IxdalinProgressBar();
+                bar.Size = new System.Drawing.Size(200, 25);
+                form.Controls.Add(bar);
+                form.Show();
+                int repaints = 0;
+                bar.Invalidated += delegate { repaints++; };
+                bar.Value = 90;
+                Assert.Equal(1, repaints);
+                System.Drawing.Bitmap image = new System.Drawing.Bitmap(bar.Width, bar.Height);
+                bar.DrawToBitmap(image, bar.ClientRectangle);
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), image.GetPixel(5, 12).ToArgb());
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 
 using ABB.Robotics.Controllers;
 using ABB.Robotics.Controllers.IOSystemDomain;
@@ -57,6 +58,47 @@ namespace Ixdalin.Tests
         }
 
         [Fact]
+        public void DisposeWhileAReplyWaitsForTheUIThreadEnds()
+        {
+            using (Cell cell = new Cell())
+            {
+                cell.Timer.Seed(1, 1000, 0, new byte[] { 1, 55 });
+                cell.Timer.Start();
+                bool disposed = false;
+                // The system's own UI thread, so that this one can give up on a hang.
+                Thread ui = new Thread(() =>
+                {
+                    IxdalinSystem system = NewSystem();
+                    Cell.Pump(() => system.TimerStatus == TimerStatus.ready);
+                    system.loadedObj += delegate { };
+                    system.RequestSpecificObject(1000, 0);
+                    // The reply's handlers wait for this thread, which goes straight on to Dispose.
+                    Thread.Sleep(300);
+                    system.Dispose();
+                    disposed = true;
+                });
+                ui.IsBackground = true;
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                Assert.True(ui.Join(10000));
+                Assert.True(disposed);
+            }
+        }
+
+        [Fact]
+        public void StartFailingAfterTheQueuesReleasesThem()
+        {
+            using (Cell cell = new Cell())
+            {
+                ControllerStandIn.Reset();
+                ControllerStandIn.SetRapidData("bi_TimerNum", 1);
+                cell.Timer.Start();
+                Assert.ThrowsAny<Exception>(() => NewSystem());
+                Cell.Pump(() => !new Controller().Ipc.Exists("TimerCom"));
+            }
+        }
+
+        [Fact]
         public void EquipmentReadsBothSignalsOfTheController()
         {
             using (Cell cell = new Cell())
@@ -95,6 +137,8 @@ namespace Ixdalin.Tests
             Assert.True(status.ResetSignal());
             Cell.Pump(() => changes == 2);
             Assert.Equal(0, status.Value);
+
+            new StatusSignal("diMissing", new Controller().IOSystem).Dispose();
         }
 
         [Fact]

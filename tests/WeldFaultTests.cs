@@ -46,6 +46,11 @@ namespace Ixdalin.Tests
                 Cell.Pump(() => list.Items.Count == 3);
                 Cell.Settle();
                 Assert.Equal(new[] { "700", "749", "612" }, Codes(list));
+
+                // The next one is placed by the listed messages, which are still readable.
+                Write(CategoryType.IxdalinWelding, 702);
+                Cell.Pump(() => list.Items.Count == 4);
+                Assert.Equal(new[] { "702", "700", "749", "612" }, Codes(list));
             }
         }
 
@@ -95,6 +100,12 @@ namespace Ixdalin.Tests
                 list.TapRow(0);
                 list.TapRow(0);
                 EventMessage message = view.Controls.OfType<EventMessage>().Single();
+                Assert.Equal("Event message 633", Cell.Field<System.Windows.Forms.Label>(message, "_lblMessageNumber").Text);
+
+                // A second tap opens the same message again.
+                message.CloseMe();
+                list.TapRow(0);
+                message = view.Controls.OfType<EventMessage>().Single(m => !m.IsDisposed);
                 Assert.Equal("Event message 633", Cell.Field<System.Windows.Forms.Label>(message, "_lblMessageNumber").Text);
                 Assert.Equal("Current too low", Cell.Field<System.Windows.Forms.Label>(message, "_lblMessageTitle").Text);
                 Assert.Equal("Description\r\nBelow limit.\r\n\r\nActions\r\nDress caps.\r\n\r\n",

@@ -165,6 +165,12 @@ namespace Ixdalin.Tests
                 screen.WaitFor("Weld time=320 ms", "Weld current=8.5 %", "Squeeze time=20 ms", "Weld time_1=250 ms", "Program name=ROOF R ");
                 Assert.Equal(1, screen.View.ProgramNumber);
 
+                // A cleared number cancelled keeps the program.
+                screen.View.Menu.MenuItems[0].PerformClick();
+                Cell.Find<TpsCtrlNumPadWrapper>(screen.View).Target.Text = "";
+                Cell.Find<TpsCtrlNumPadWrapper>(screen.View).Close(DialogResult.Cancel);
+                Assert.Equal(1, screen.View.ProgramNumber);
+
                 // Back to program 0 with an unsaved edit: answered No, program 0 is shown.
                 Screen.Activate(screen.Rows, 2);
                 TpsCtrlNumPadWrapper pad = Cell.Find<TpsCtrlNumPadWrapper>(screen.View);
@@ -195,6 +201,8 @@ namespace Ixdalin.Tests
                 Cell.Boxes.Single().Answer(DialogResult.Yes);
                 Cell.Pump(() => cell.Timer.Read(1, 1161, 0)[8] == 30);
                 Assert.True(screen.View.IsDisposed);
+                LoadedObjEventHandler loaded = Cell.Field<LoadedObjEventHandler>(Cell.Field<IxdalinSystem>(cell.View, "_ixdalinSystem"), "loadedObj");
+                Assert.True(loaded == null || loaded.GetInvocationList().All(d => d.Target != screen.View));
             }
         }
 

@@ -158,7 +158,7 @@ namespace Ixdalin.Stubs
             {
                 if (handler != null)
                 {
-                    handler(null, new MessageWrittenEventArgs(message));
+                    handler(null, new MessageWrittenEventArgs(message.Copy()));
                 }
             });
         }

@@ -96,7 +96,7 @@ namespace ABB.Robotics.Controllers.EventLogDomain
             {
                 lock (ControllerStandIn._lock)
                 {
-                    return ControllerStandIn._messages.FindAll(m => m.CategoryType == _category);
+                    return ControllerStandIn._messages.FindAll(m => m.CategoryType == _category).ConvertAll(m => m.Copy());
                 }
             }
         }
@@ -107,7 +107,7 @@ namespace ABB.Robotics.Controllers.EventLogDomain
     }
 
     /// <summary>
-    /// A message of the event log; its data stays readable after Dispose.
+    /// A message of the event log; its data cannot be read after Dispose.
     /// </summary>
     public class EventLogMessage : IDisposable
     {
@@ -118,6 +118,7 @@ namespace ABB.Robotics.Controllers.EventLogDomain
         private readonly EventLogEntryType _type;
         private readonly DateTime _timeStamp;
         private readonly int _sequenceNumber;
+        private bool _disposed;
 
         internal EventLogMessage(CategoryType categoryType, int number, string title, string body, EventLogEntryType type, DateTime timeStamp, int sequenceNumber)
         {
@@ -130,16 +131,34 @@ namespace ABB.Robotics.Controllers.EventLogDomain
             _sequenceNumber = sequenceNumber;
         }
 
-        public CategoryType CategoryType { get { return _categoryType; } }
-        public int Number { get { return _number; } }
-        public string Title { get { return _title; } }
-        public string Body { get { return _body; } }
-        public EventLogEntryType Type { get { return _type; } }
-        public DateTime TimeStamp { get { return _timeStamp; } }
-        public int SequenceNumber { get { return _sequenceNumber; } }
+        public CategoryType CategoryType { get { return Live(_categoryType); } }
+        public int Number { get { return Live(_number); } }
+        public string Title { get { return Live(_title); } }
+        public string Body { get { return Live(_body); } }
+        public EventLogEntryType Type { get { return Live(_type); } }
+        public DateTime TimeStamp { get { return Live(_timeStamp); } }
+        public int SequenceNumber { get { return Live(_sequenceNumber); } }
 
         public void Dispose()
         {
+            _disposed = true;
+        }
+
+        /// <summary>
+        /// A reader's own message with the same data, as each reader of the log gets one.
+        /// </summary>
+        internal EventLogMessage Copy()
+        {
+            return new EventLogMessage(_categoryType, _number, _title, _body, _type, _timeStamp, _sequenceNumber);
+        }
+
+        private T Live<T>(T value)
+        {
+            if (_disposed)
+            {
+                throw new ObjectDisposedException("EventLogMessage");
+            }
+            return value;
         }
     }
 }
