@@ -416,8 +416,6 @@ namespace ABB.Robotics.Processes.Ixdalin
 						{
 							throw;
 						}
-						// Paint the bar again with its new values
-						bar.Invalidate();
 					}
 				}
 				// The selection is cleared after each refresh, so Reset stays disabled until an
