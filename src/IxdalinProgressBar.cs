@@ -167,7 +167,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 			if (_currentValue>0)
 			{
 				// We have a value above zero, draw the bar
-				double width = Convert.ToDouble(r2.Width) / Convert.ToDouble(100);
+				double width = r2.Width / 100.0;
 				double drawSize = width * _currentValue;
 				
 				// Create a rectangle that shows how much should be filled

@@ -923,9 +923,9 @@ namespace ABB.Robotics.Processes.Ixdalin
 
             try
             {
-                // The cast only selects the branch; the sender is always one of the timer items
-                // because only they carry this handler.
-                if ((MenuItem)sender == _timer1)
+                // The sender is always one of the timer items, because only they carry this
+                // handler.
+                if (sender == _timer1)
                     {
                         _selectedTimer = _timer1.Text;
                         _timer1.Checked = true;
@@ -939,7 +939,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                         _timer4.Checked = false;
 
                     }
-					else if((MenuItem)sender == _timer2)
+					else if(sender == _timer2)
 					{
                         _selectedTimer = _timer2.Text;
                          _timerNum = 2;						
@@ -954,7 +954,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                         _timer4.Checked = false;
 
 					}
-					else if((MenuItem)sender == _timer3)
+					else if(sender == _timer3)
 					{
                         _selectedTimer = _timer3.Text;
                         _timerNum = 3;
@@ -968,7 +968,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                         _timer4.Checked = false;
 
 					}
-					else if((MenuItem)sender == _timer4)
+					else if(sender == _timer4)
 					{
                         _selectedTimer = _timer4.Text;
                         _timerNum = 4;

@@ -535,8 +535,8 @@ namespace ABB.Robotics.Processes.Ixdalin
 			
 			byte[] telegram = _ixdalinSystem.ParamReader.AllObjects[1002].telegram;
 			byte[] electrodeTelegram;
-			int offset = (int)ParameterReader.OFFSET;			
-			int noOfElectrodes = (int)((_ixdalinSystem.ParamReader.AllObjects[1002]).Length/6);
+			int offset = ParameterReader.OFFSET;			
+			int noOfElectrodes = _ixdalinSystem.ParamReader.AllObjects[1002].Length/6;
 			int remainingParts = noOfElectrodes;
 			int maxElectrodes = _ixdalinSystem.MaxNoElectrodes;
 
@@ -551,7 +551,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 					int ptr = (noOfElectrodes * 2) + i *2 + offset;
 					// Integer division by 100 truncates toward zero. An electrode whose result is not
 					// above 0 is skipped.
-					long wear = (Convert.ToInt16(System.BitConverter.ToInt16(telegram,ptr))/100);
+					long wear = System.BitConverter.ToInt16(telegram,ptr)/100;
 				
 					if (wear>0)
 					{
@@ -632,7 +632,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 				if (_resetElectrode.WaitOne(1000, false))
 				{
 
-					int offset = (int)ParameterReader.OFFSET;
+					int offset = ParameterReader.OFFSET;
 					byte[] ArrTmp = _ixdalinSystem.ParamReader.AllObjects[1153].telegram;
             
 					// Change the electrode date

@@ -584,13 +584,13 @@ namespace ABB.Robotics.Processes.Ixdalin
 
                 if (_ixdalinSystem.WeldTimerType == WeldTimerType.AC)
                 {
-                    _numPad.Min = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MinValAC);
-                    _numPad.Max = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MaxValAC);
+                    _numPad.Min = _ixdalinParams.getParam((String)_active_listitem.Tag).MinValAC;
+                    _numPad.Max = _ixdalinParams.getParam((String)_active_listitem.Tag).MaxValAC;
                 }
                 else if (_ixdalinSystem.WeldTimerType == WeldTimerType.MFDC)
                 {
-                    _numPad.Min = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MinValMFDC);
-                    _numPad.Max = (double)(_ixdalinParams.getParam((String)_active_listitem.Tag).MaxValMFDC);
+                    _numPad.Min = _ixdalinParams.getParam((String)_active_listitem.Tag).MinValMFDC;
+                    _numPad.Max = _ixdalinParams.getParam((String)_active_listitem.Tag).MaxValMFDC;
                 }
                 else
                     _numPad.DisplayLimits = false;
@@ -900,7 +900,7 @@ namespace ABB.Robotics.Processes.Ixdalin
 
 
                 if (_active_listitem != null)
-                    param = _ixdalinParams.getParam((String)(_active_listitem.Tag));
+                    param = _ixdalinParams.getParam((String)_active_listitem.Tag);
                 else
                     return;
 
@@ -1057,7 +1057,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             int previousTimerNum = _timerNum;
             try
             {
-                if ((MenuItem)sender == _miTimer1)
+                if (sender == _miTimer1)
                 {
                     _selectedTimer = _miTimer1.Text;
                     _miTimer1.Checked = true;
@@ -1066,7 +1066,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     if (_miTimer3 != null) _miTimer3.Checked = false;
                     if (_miTimer4 != null) _miTimer4.Checked = false;
                 }
-                else if ((MenuItem)sender == _miTimer2)
+                else if (sender == _miTimer2)
                 {
                     _selectedTimer = _miTimer2.Text;
                     _timerNum = 2;
@@ -1075,7 +1075,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     if (_miTimer3 != null) _miTimer3.Checked = false;
                     if (_miTimer4 != null) _miTimer4.Checked = false;
                 }
-                else if ((MenuItem)sender == _miTimer3)
+                else if (sender == _miTimer3)
                 {
                     _selectedTimer = _miTimer3.Text;
                     _timerNum = 3;
@@ -1084,7 +1084,7 @@ namespace ABB.Robotics.Processes.Ixdalin
                     _miTimer3.Checked = true;
                     if (_miTimer4 != null) _miTimer4.Checked = false;
                 }
-                else if ((MenuItem)sender == _miTimer4)
+                else if (sender == _miTimer4)
                 {
                     _selectedTimer = _miTimer4.Text;
                     _timerNum = 4;

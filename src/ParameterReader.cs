@@ -253,33 +253,30 @@ namespace ABB.Robotics.Processes.Ixdalin
             if (_ixdalinObjectInfo.ContainsKey(objId)) {
                 // Length is the two leading bytes, low byte first: 0x34, 0x01 gives 0x0134 = 308.
                 _ixdalinObjectInfo[objId].Length = data[0] + (data[1] << 8);
-                int ObjType1 = data[2];
-                int ObjType2 = data[3];
                 // Scans all parameters each load, so cost grows with the size of the whole table,
                 // not the object.
                 foreach (WeldParamStruct param in _nodeParam.Values) {
                     if (param.objNo == objId) {
-                        int pos = param.pos; //position
                         int len = param.length; //length of data: 1, 2 or 4 byte; otherwise string
                         decimal value;
                         switch (len) {
                             case 1:
                                 // Single bytes are read unsigned (0 to 255) while 2- and 4-byte
                                 // values are signed.
-                                value = (decimal)data[param.pos + OFFSET];
+                                value = data[param.pos + OFFSET];
                                 // A Factor of 0 (missing or unparsable in the table) throws
                                 // DivideByZeroException here.
-                                value = value / (decimal)param.Factor;
+                                value = value / param.Factor;
                                 param.value = value.ToString();
                                 break;
                             case 2:
-                                value = (decimal)BitConverter.ToInt16(data, param.pos + OFFSET);
-                                value = value / (decimal)param.Factor;
+                                value = BitConverter.ToInt16(data, param.pos + OFFSET);
+                                value = value / param.Factor;
                                 param.value = value.ToString();
                                 break;
                             case 4:
-                                value = (decimal)BitConverter.ToInt32(data, param.pos + OFFSET);
-                                value = value / (decimal)param.Factor;
+                                value = BitConverter.ToInt32(data, param.pos + OFFSET);
+                                value = value / param.Factor;
                                 param.value = value.ToString();
                                 break;
                             default:
@@ -463,7 +460,6 @@ namespace ABB.Robotics.Processes.Ixdalin
                         // Rows are dropped if they name no screen, their screen is not a root
                         // element or DataType is 0 or unparsable.
                         if (tableRow.screenStr != null && _rootElements.ContainsKey(tableRow.screenStr) && tableRow.DataType!=0) {
-                            KeyValuePair<string, WeldParamStruct> row = new KeyValuePair<string, WeldParamStruct>(nameStr,tableRow);
                             // Creates an empty object entry for every referenced object, so
                             // loadObjectTypes and loadObject know it.
                             if (!_ixdalinObjectInfo.ContainsKey(tableRow.objNo)) {
