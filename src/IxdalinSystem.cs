@@ -507,9 +507,9 @@ namespace ABB.Robotics.Processes.Ixdalin
                     return;
                 }
                 _waitingToTerminate = true;
-                // Command -1 is the only one DIPCSend still lets through after _waitingToTerminate
+                // cmdQuit is the only command DIPCSend still lets through after _waitingToTerminate
                 // is set; the 200-byte payload is all zeros.
-                this.DIPCSend(-1, 0, new byte[200]);
+                this.DIPCSend((int)IpcWeldTimerCommand.cmdQuit, 0, new byte[200]);
             }
             catch (Exception e)
             {
@@ -946,8 +946,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         {
             try
             {
-                // After Terminate, only the quit command (-1) may still be sent.
-                if (_waitingToTerminate && cmd != -1)
+                // After Terminate, only the quit command may still be sent.
+                if (_waitingToTerminate && cmd != (int)IpcWeldTimerCommand.cmdQuit)
                 {
                     return;
                 }

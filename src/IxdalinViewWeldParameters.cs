@@ -299,11 +299,11 @@ namespace ABB.Robotics.Processes.Ixdalin
                     if (temps.Count > 0)
                     {
                         //treeview should collapse because of the expanded icons
-                        _tpsTreeList.AddTreeListItem(kvp.Value.nodeName, 0, "general", kvp.Key);
+                        _tpsTreeList.AddTreeListItem(kvp.Value.nodeName, (int)TpsCtrlInfoTreeList.ImageIndexes.plusImage, "general", kvp.Key);
                     }
                     else
                     {
-                        _tpsTreeList.AddTreeListItem(kvp.Value.nodeName, 2, "general", kvp.Key);
+                        _tpsTreeList.AddTreeListItem(kvp.Value.nodeName, (int)TpsCtrlInfoTreeList.ImageIndexes.dotImage, "general", kvp.Key);
                     }
                 }
             }
@@ -412,7 +412,7 @@ namespace ABB.Robotics.Processes.Ixdalin
             Dictionary<String, rootParamStruct> temps = _ixdalinParams.getChildElements(_tpsTreeList.SelectedItem.Tag.ToString());
             foreach (KeyValuePair<String, rootParamStruct> kvp in temps)
             {
-                _tpsTreeList.InsertTreeListItem(kvp.Value.nodeName, 2, "general", kvp.Key);
+                _tpsTreeList.InsertTreeListItem(kvp.Value.nodeName, (int)TpsCtrlInfoTreeList.ImageIndexes.dotImage, "general", kvp.Key);
             }
             GetItemProperties();
         }
@@ -863,16 +863,16 @@ namespace ABB.Robotics.Processes.Ixdalin
 
                 switch (_tpsTreeList.SelectedItem.ImageIndex)
                 {
-                    case 0:
-                        _tpsTreeList.SelectedItem.ImageIndex = 1;
+                    case (int)TpsCtrlInfoTreeList.ImageIndexes.plusImage:
+                        _tpsTreeList.SelectedItem.ImageIndex = (int)TpsCtrlInfoTreeList.ImageIndexes.minusImage;
                         Expand(_tpsTreeList.SelectedIndex);
                         break;
-                    case 1:
-                        _tpsTreeList.SelectedItem.ImageIndex = 0;
+                    case (int)TpsCtrlInfoTreeList.ImageIndexes.minusImage:
+                        _tpsTreeList.SelectedItem.ImageIndex = (int)TpsCtrlInfoTreeList.ImageIndexes.plusImage;
                         _lvWeldParams.Items.Clear();
                         Collapse(_tpsTreeList.SelectedIndex);
                         break;
-                    case 2:
+                    case (int)TpsCtrlInfoTreeList.ImageIndexes.dotImage:
                         GetItemProperties();
                         break;
                     default: break;
