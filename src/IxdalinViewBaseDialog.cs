@@ -254,7 +254,7 @@ namespace ABB.Robotics.Processes.Ixdalin
         /// <summary>
         /// This is the width kept free for a value between its label and the next separator.
         /// </summary>
-        private const int _VALUE__PLACEHOLDER = 45;
+        private const int _VALUE_PLACEHOLDER = 45;
         // Global member variables
         private TpsResourceManager _tpsRm;
 
@@ -364,32 +364,32 @@ namespace ABB.Robotics.Processes.Ixdalin
         {                                    
             string strPrgNr = _tpsRm.GetString("OPTBOSCH_WELDPARAM_TXT_HEADERPRGNR");
             string strElecNr = _tpsRm.GetString("OPTBOSCH_WELDPARAM_TXT_HEADERELECNR");
-            int _ProgNrLenStr = 0;
-            int _ElecNrLenStr = 0;                               
-            Graphics _paintHeader = e.Graphics;
-            _paintHeader.DrawLine(_borderPen, 0, 0, 0, _headerControl.Height-1);
-            // The program text starts at local x 10, so its label ends near 10 plus the measured
-            // width.
-            _paintHeader.DrawString(strPrgNr + " " + _programNr.ToString(), TpsFont.Font9b, _defaultBrush, 10, 4);                        
-            SizeF _progLenStr = _paintHeader.MeasureString(strPrgNr, TpsFont.Font9b);
-            _ProgNrLenStr = Convert.ToInt32(_progLenStr.Width);
+            int progNrLenStr = 0;
+            int elecNrLenStr = 0;                               
+            Graphics paintHeader = e.Graphics;
+            paintHeader.DrawLine(_borderPen, 0, 0, 0, _headerControl.Height-1);
+            // The program text starts at local x _TEXT_SPACING (10), so its label ends near 10
+            // plus the measured width.
+            paintHeader.DrawString(strPrgNr + " " + _programNr.ToString(), TpsFont.Font9b, _defaultBrush, _TEXT_SPACING, 4);                        
+            SizeF progLenStr = paintHeader.MeasureString(strPrgNr, TpsFont.Font9b);
+            progNrLenStr = Convert.ToInt32(progLenStr.Width);
             // The value position is stored in dialog coordinates by adding the header's own
             // offset, while drawing uses header-local coordinates. It is only set here, so
             // ProgNrValueXPos reads 0 until the header has painted once. With a label 60 wide: 60
             // + 10 + 380 = 450.
-            _progNrValueXPos = _ProgNrLenStr + _TEXT_SPACING + _STARTPOS_HEADER;
+            _progNrValueXPos = progNrLenStr + _TEXT_SPACING + _STARTPOS_HEADER;
             // The separator follows the program label, leaving room for the value. With a label 60
             // wide it sits at local x 60 + 10 + 45 = 115.
-            _paintHeader.DrawLine(_borderPen, _ProgNrLenStr + _TEXT_SPACING + _VALUE__PLACEHOLDER, 0, _ProgNrLenStr + _TEXT_SPACING + _VALUE__PLACEHOLDER , _headerControl.Height - 1);
-            _ElecNrLenStr = Convert.ToInt32( _paintHeader.MeasureString(strElecNr, TpsFont.Font9b).Width);
+            paintHeader.DrawLine(_borderPen, progNrLenStr + _TEXT_SPACING + _VALUE_PLACEHOLDER, 0, progNrLenStr + _TEXT_SPACING + _VALUE_PLACEHOLDER , _headerControl.Height - 1);
+            elecNrLenStr = Convert.ToInt32( paintHeader.MeasureString(strElecNr, TpsFont.Font9b).Width);
             // The electrode text starts 10 right of the separator (20 = 2 × _TEXT_SPACING). With a
             // label 60 wide that is local x 125.
-            _paintHeader.DrawString(strElecNr + " " + _electrNr.ToString(), TpsFont.Font9b, _defaultBrush, _ProgNrLenStr + 20 + _VALUE__PLACEHOLDER , 4);
-            // This builds on the program value position, so it must stay after line 351. With a
-            // program label 60 wide and an electrode label 70 wide: 450 + 45 + 10 + 70 = 575.
-            _electrNrValueXPos = _progNrValueXPos + _VALUE__PLACEHOLDER + _TEXT_SPACING + _ElecNrLenStr;                        
+            paintHeader.DrawString(strElecNr + " " + _electrNr.ToString(), TpsFont.Font9b, _defaultBrush, progNrLenStr + 20 + _VALUE_PLACEHOLDER , 4);
+            // This builds on the program value position, so it must stay after the line that sets
+            // it. With a program label 60 wide and an electrode label 70 wide: 450 + 45 + 10 + 70 = 575.
+            _electrNrValueXPos = _progNrValueXPos + _VALUE_PLACEHOLDER + _TEXT_SPACING + elecNrLenStr;                        
             // The Graphics belongs to the paint event; it is not disposed here.
-            _paintHeader = null;                        
+            paintHeader = null;                        
         }
 
         protected override void OnParentChanged(EventArgs e)

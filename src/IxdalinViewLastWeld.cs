@@ -16,7 +16,7 @@ using MenuItem = ABB.Robotics.Tps.Windows.Forms.MenuItem;
 namespace ABB.Robotics.Processes.Ixdalin
 {
 	/// <summary>
-	/// Summary description for IxdalinView_LastWeld.
+	/// Summary description for IxdalinViewLastWeld.
 	/// </summary>
 	public class IxdalinViewLastWeld : GTPUMasterDialog
 	{
@@ -773,8 +773,8 @@ namespace ABB.Robotics.Processes.Ixdalin
         /// </summary>
         private string GetMasterDialogText()
         {
-             int _noOfWeldTimers= _ixdalinSystem.NoOfWeldTimers;
-             if (_noOfWeldTimers > 1)
+             int noOfWeldTimers= _ixdalinSystem.NoOfWeldTimers;
+             if (noOfWeldTimers > 1)
              {
                  if (_selectedTimer != String.Empty)
                  {
@@ -899,10 +899,10 @@ namespace ABB.Robotics.Processes.Ixdalin
                 _tbWeld1AveragePHA.Text = (System.BitConverter.ToInt16(telegram, 116 + offset) / 100).ToString();
                 _tbWeld2AveragePHA.Text = (System.BitConverter.ToInt16(telegram, 118 + offset) / 100).ToString();
                 _tbWeld3AveragePHA.Text = (System.BitConverter.ToInt16(telegram, 120 + offset) / 100).ToString();
-                int _noOfWeldTimers = _ixdalinSystem.NoOfWeldTimers;
+                int noOfWeldTimers = _ixdalinSystem.NoOfWeldTimers;
                 // _tiView exists only when more than one timer is configured, so this guard keeps
                 // the access from throwing a NullReferenceException.
-                if (_noOfWeldTimers > 1)
+                if (noOfWeldTimers > 1)
                 {
                     _tiView.Enabled = true;
                 }

@@ -191,14 +191,14 @@ namespace ABB.Robotics.Processes.Ixdalin
 					// adds items without a refresh per item.
 					if (refresh) _lvLastWeld.SuspendLayout();
 
-					ABB.Robotics.Tps.Windows.Forms.ListViewItem _lvItem;
-					_lvItem = new ABB.Robotics.Tps.Windows.Forms.ListViewItem(msg.Number.ToString());
-					_lvItem.SubItems.Add(msg.Title);
-					_lvItem.SubItems.Add(msg.TimeStamp.ToString());
-					_lvItem.SubItems.Add(msg.Type.ToString());
+					ABB.Robotics.Tps.Windows.Forms.ListViewItem lvItem;
+					lvItem = new ABB.Robotics.Tps.Windows.Forms.ListViewItem(msg.Number.ToString());
+					lvItem.SubItems.Add(msg.Title);
+					lvItem.SubItems.Add(msg.TimeStamp.ToString());
+					lvItem.SubItems.Add(msg.Type.ToString());
 
 					// save event message number
-					_lvItem.Tag = msg;
+					lvItem.Tag = msg;
 
 					// The list is kept newest first, so when it already holds _maxNoOfWeldFaults
 					// items the last (oldest) one is dropped with its message to make room. The
@@ -212,10 +212,10 @@ namespace ABB.Robotics.Processes.Ixdalin
 						count--;
 					}//end if (count >= _maxNoOfWeldFaults)
 
-					int type, prev;
+					int index, prev;
 					if (count == 0)
 					{
-						_lvLastWeld.Items.Add(_lvItem);
+						_lvLastWeld.Items.Add(lvItem);
 					}
 					else
 					{
@@ -223,22 +223,22 @@ namespace ABB.Robotics.Processes.Ixdalin
 						// sequence number. It is appended at the end only when it is older than
 						// all of them. With sequences 9, 7 and a new 8, it is inserted at index 1,
 						// before 7.
-						for (type = 0; type < count; type++)
+						for (index = 0; index < count; index++)
 						{
 							//get the sequence of the event messages currently in the list
-							listMessage = (EventLogMessage) _lvLastWeld.Items[type].Tag;
+							listMessage = (EventLogMessage) _lvLastWeld.Items[index].Tag;
 							prev = listMessage.SequenceNumber;
 							listMessage = null;
 	
 							if (msg.SequenceNumber > prev)
 							{
-								_lvLastWeld.Items.Insert(type, _lvItem);
+								_lvLastWeld.Items.Insert(index, lvItem);
 								break;
 							}//end if
 
-							if (type == count-1)
+							if (index == count-1)
 							{
-								_lvLastWeld.Items.Add(_lvItem);
+								_lvLastWeld.Items.Add(lvItem);
 								break;
 							}//end if
 						}//end for

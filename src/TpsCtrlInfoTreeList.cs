@@ -177,7 +177,7 @@ namespace ABB.Robotics.Processes.Ixdalin
     }
 
        
-    #region SearchResultViewItem
+    #region TpsCtrlInfoTreeListViewItem
     /// <summary>
     /// A subclassed class that houses a node level indicator, used to position 
     /// the correct icon inside the tree list control.
